@@ -1,0 +1,235 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System.Net;
+
+
+namespace TSCAN_Manager.Model
+{
+    /// <summary>
+    /// Device list that raises PropertyChanged with a log text such as "Added:SN" or "Removed:SN"
+    /// as the property name, not a real property name.
+    /// </summary>
+    public class DeviceList : List<DeviceInfo>, INotifyPropertyChanged
+    {
+        public event PropertyChangedEventHandler PropertyChanged;
+        private Guid idValue = Guid.NewGuid();
+        private void NotifyPropertyChanged([System.Runtime.CompilerServices.CallerMemberName] String propertyName = "")
+        {
+            if (PropertyChanged != null)
+            {
+                PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
+            }
+        }
+
+        public Guid ID
+        {
+            get { return idValue; }
+        }
+        /// <summary>
+        /// Replaces any entry with the same serial number, so serials stay unique; the new entry
+        /// always goes to the end of the list.
+        /// </summary>
+        public void addDeviceToList(DeviceInfo deviceInfo)
+        {
+            int size = 0;
+            string strToLog = String.Empty;
+
+            foreach (DeviceInfo devInfo in this)
+            {
+                if (deviceInfo.SerialNumber.Equals(devInfo.SerialNumber))
+                {
+                    // Safe to remove inside the foreach only because the loop breaks straight
+                    // after.
+                    this.RemoveAt(size);
+                    strToLog = "Removed:" + deviceInfo.SerialNumber;
+                    NotifyPropertyChanged(strToLog);
+                    break;
+                }
+                size++;
+                
+            }
+            strToLog = "Added:" + deviceInfo.SerialNumber;
+            this.Add(deviceInfo);
+            NotifyPropertyChanged(strToLog);
+        }
+        public DeviceInfo getDeviceAtIndex(int index)
+        {
+            DeviceInfo di=this[index];
+            return di;
+        }
+
+        /// <summary>
+        /// Sets one field by name; value must be the exact boxed type of that field or the cast
+        /// throws, and an unknown name changes nothing.
+        /// </summary>
+        public void assignList(int index, string fld,object value)
+        {
+            DeviceInfo di = this[index];
+            if (fld.Equals("EndPoint"))
+            {
+                di.EndPoint=(EndPoint)value;
+            }
+            if (fld.Equals("Operative"))
+            {
+                di.Operative = (bool)value;
+            }
+            if (fld.Equals("SerialNumber"))
+            {
+                di.SerialNumber=(string)value;
+            }
+            
+            if (fld.Equals("TimeoutCount"))
+            {
+                di.TimeoutCount=(int)value;
+            }
+            if (fld.Equals("Status"))
+            {
+                di.Status=(string)value;
+            }
+            if (fld.Equals("EnvironmentT"))
+            {
+                di.EnvironmentT=(string)value;
+            }
+            if (fld.Equals("BatteryLvl"))
+            {
+                di.BatteryLvl=(decimal)value;
+            }
+            if (fld.Equals("Temperature"))
+            {
+                di.Temperature = (decimal)value;
+            }
+            if (fld.Equals("TempStatus"))
+            {
+                di.TempStatus = (int)value;
+            }
+           
+            this[index] = di;
+        }
+
+
+        /// <summary>
+        /// One poll tick: a device not marked Operative loses one timeout count and is dropped when
+        /// the count reaches zero. Returns true if any device was removed.
+        /// </summary>
+        public bool removeNotOperatives()
+        {
+            bool flag = false;
+            string strToLog=String.Empty;
+
+            int timeoutcount = 0;
+            List<int> indicestoremove=new List<int>();
+            List<int> indicestoModify = new List<int>();
+            List<int> timeoutsToModify = new List<int>();
+            int temp = 0;
+
+            foreach (DeviceInfo devpanel in this)
+            {
+                timeoutcount = devpanel.TimeoutCount;
+                if (!devpanel.Operative)
+                {
+                    if (timeoutcount > 0)
+                        timeoutcount--;
+                    indicestoModify.Add(temp);
+                    timeoutsToModify.Add(timeoutcount);
+                }
+                // Checked for every device, so an operative device whose count is already zero is
+                // removed too.
+                if (timeoutcount == 0)
+                    indicestoremove.Add(temp);
+                
+                temp++;
+            }
+
+            for (int k = 0; k < indicestoModify.Count; k++)
+            {
+                assignList(indicestoModify[k], "TimeoutCount", timeoutsToModify[k]);
+            }
+            
+            // Removing from the highest index down keeps the lower stored indices valid.
+            indicestoremove.Reverse();
+            foreach (int i in indicestoremove)
+            {
+                flag = true;
+                strToLog = strToLog + ":" + this[i].SerialNumber;
+                this.RemoveAt(i);
+            }
+            
+            // Every survivor is marked not operative, so it must report again before the next tick
+            // or it starts counting down. Example: count 3 and silent gives removal on the third
+            // tick.
+            if (this.Count != 0)
+            {
+                temp = 0;
+                while(temp<this.Count)
+                {
+                    assignList(temp, "Operative", false);
+                    temp++;
+                }
+            }
+            // One notification lists all removals, e.g. "Removed:A:B".
+            if (!strToLog.Equals(string.Empty))
+            {
+                strToLog = "Removed" + strToLog;
+                NotifyPropertyChanged(strToLog);
+            }
+            return flag;
+        }
+
+        public void removeSenderFromList(TinyDeviceInfo tinydeviceInfo)
+        {
+            string strToLog;
+            int temp = 0;
+            foreach (DeviceInfo devpanel in this)
+            {
+                if (tinydeviceInfo.SerialNumber.Equals(devpanel.SerialNumber))
+                {
+                    strToLog = "Removed:" + this[temp].SerialNumber;
+                    this.RemoveAt(temp);
+                    NotifyPropertyChanged(strToLog);
+                    break;
+                }
+                temp++;
+            }
+        }
+
+        /// <summary>
+        /// Returns the index of the first matching serial, or -1 when absent or the serial is
+        /// empty.
+        /// </summary>
+        public int isPresent(string serialNumber)
+        {
+            int result=-1;
+            if (serialNumber != String.Empty)
+            {
+                int temp = 0;
+                foreach (DeviceInfo devpanel in this)
+                {
+                    if (serialNumber.Equals(devpanel.SerialNumber))
+                    {
+                        result = temp;
+                        break;
+                    }
+                    temp++;
+                }
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// An index outside the list is ignored silently; nothing is appended.
+        /// </summary>
+        public void addDeviceAtIndex(int nIndex, DeviceInfo deviceInfo)
+        {
+            string strToLog;
+            if (nIndex >= 0 && nIndex < Count)
+            {
+                this[nIndex] = deviceInfo;
+                strToLog = "Added:" + deviceInfo.SerialNumber;
+                NotifyPropertyChanged(strToLog);
+            }
+        }
+
+    }
+}
