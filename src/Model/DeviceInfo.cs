@@ -1263,7 +1263,7 @@ namespace TSCAN_Manager.Model
                 {
                     canValidate = false;
                     Error = " ";
-                    Qcalib = sValue + 34 + 0.1M * (decimal)(this.SQcalibFrac);
+                    Qcalib = (SQcalibSign == 0 ? 1.0M : -1.0M) * (sValue + 0.1M * (decimal)(this.SQcalibFrac));
                     canValidate = true;
                     return sValue;
                 }
@@ -1288,7 +1288,7 @@ namespace TSCAN_Manager.Model
                 {
                     canValidate = false;
                     Error = " ";
-                    Qcalib = SQcalibInt + Convert.ToDecimal(sValue) / 10;
+                    Qcalib = (SQcalibSign == 0 ? 1.0M : -1.0M) * (SQcalibInt + Convert.ToDecimal(sValue) / 10);
                     canValidate = true;
                     return sValue;
                 }
@@ -1318,9 +1318,9 @@ namespace TSCAN_Manager.Model
                 {
                     canValidate = false;
                     if (sValue == 0)
-                        Qcalib = 1.0M * (decimal)(SQcalibInt + SQcalibFrac);
+                        Qcalib = 1.0M * (SQcalibInt + 0.1M * SQcalibFrac);
                     else
-                        Qcalib = -1.0M * (decimal)(SQcalibInt + SQcalibFrac);
+                        Qcalib = -1.0M * (SQcalibInt + 0.1M * SQcalibFrac);
                     Error = " ";
                     canValidate = true;
                     return sValue;
@@ -1344,7 +1344,7 @@ namespace TSCAN_Manager.Model
                 if (sValue < 10)
                 {
                     canValidate = false;
-                    Delta = sValue + 34 + 0.1M * (decimal)(this.SDeltaFrac);
+                    Delta = (SDeltaSign == 0 ? 1.0M : -1.0M) * (sValue + 0.1M * (decimal)(this.SDeltaFrac));
                     Error = " ";
                     canValidate = true;
                     return sValue;
@@ -1369,7 +1369,7 @@ namespace TSCAN_Manager.Model
                 if (sValue < 10)
                 {
                     canValidate = false;
-                    Delta = SDeltaInt + Convert.ToDecimal(sValue) / 10;
+                    Delta = (SDeltaSign == 0 ? 1.0M : -1.0M) * (SDeltaInt + Convert.ToDecimal(sValue) / 10);
                     Error = " ";
                     canValidate = true;
                     return sValue;
@@ -1396,9 +1396,9 @@ namespace TSCAN_Manager.Model
                 {
                     canValidate = false;
                     if (sValue == 0)
-                        Delta = 1.0M * (decimal)(SDeltaInt + SDeltaFrac);
+                        Delta = 1.0M * (SDeltaInt + 0.1M * SDeltaFrac);
                     else
-                        Delta = -1.0M * (decimal)(SDeltaInt + SDeltaFrac);
+                        Delta = -1.0M * (SDeltaInt + 0.1M * SDeltaFrac);
                     Error = " ";
                     canValidate = true;
                     return sValue;
@@ -1610,10 +1610,7 @@ namespace TSCAN_Manager.Model
                             stringValue = "000";
                             break;
                     }
-                    if (section < 3)
-                        strSection = strSection.Insert(4 * section, stringValue + ".");
-                    else
-                        strSection = strSection.Insert(4 * section, stringValue);
+                    strSection = strSection.Insert(4 * section, stringValue);
                     // Goes through the property setter, so NotifyPropertyChanged still fires for
                     // the full address.
                     tmpPro.SetValue(this, strSection);
@@ -1818,7 +1815,7 @@ namespace TSCAN_Manager.Model
                 if (sValue < 10)
                 {
                     canValidate = false;
-                    this.MaxWrkTemp = sValue + 34 + (decimal)SMaxWrkTempUnit;
+                    this.MaxWrkTemp = (SMaxWrkTempSign == 0 ? 1.0M : -1.0M) * (sValue * 10 + (decimal)SMaxWrkTempUnit);
                     Error = " ";
                     canValidate = true;
                     return sValue;
@@ -1842,7 +1839,7 @@ namespace TSCAN_Manager.Model
                 if (sValue < 10)
                 {
                     canValidate = false;
-                    this.MaxWrkTemp = MaxWrkTemp + (decimal)sValue;
+                    this.MaxWrkTemp = (SMaxWrkTempSign == 0 ? 1.0M : -1.0M) * (SMaxWrkTempInt * 10 + (decimal)sValue);
                     Error = " ";
                     canValidate = true;
                     return sValue;
@@ -1867,9 +1864,9 @@ namespace TSCAN_Manager.Model
                 {
                     canValidate = false;
                     if (sValue == 0)
-                        MaxWrkTemp = 1.0M * (decimal)(SMaxWrkTempInt + SMaxWrkTempUnit);
+                        MaxWrkTemp = 1.0M * (decimal)(SMaxWrkTempInt * 10 + SMaxWrkTempUnit);
                     else
-                        MaxWrkTemp = -1.0M * (decimal)(SMaxWrkTempInt + SMaxWrkTempUnit);
+                        MaxWrkTemp = -1.0M * (decimal)(SMaxWrkTempInt * 10 + SMaxWrkTempUnit);
                     Error = " ";
                     canValidate = true;
                     return sValue;
@@ -1900,7 +1897,7 @@ namespace TSCAN_Manager.Model
                 if (sValue < 10)
                 {
                     canValidate = false;
-                    this.MinWrkTemp = sValue + 34 + (0.1M) * this.SMinWrkTempUnit;
+                    this.MinWrkTemp = (SMinWrkTempSign == 0 ? 1.0M : -1.0M) * (sValue * 10 + (decimal)this.SMinWrkTempUnit);
                     Error = " ";
                     canValidate = true;
                     return sValue;
@@ -1924,7 +1921,7 @@ namespace TSCAN_Manager.Model
                 if (sValue < 10)
                 {
                     canValidate = false;
-                    this.MinWrkTemp = MinWrkTemp + (decimal)sValue;
+                    this.MinWrkTemp = (SMinWrkTempSign == 0 ? 1.0M : -1.0M) * (SMinWrkTempInt * 10 + (decimal)sValue);
                     Error = " ";
                     canValidate = true;
                     return sValue;
@@ -1949,9 +1946,9 @@ namespace TSCAN_Manager.Model
                 {
                     canValidate = false;
                     if (sValue == 0)
-                        MinWrkTemp = 1.0M * (decimal)(SMinWrkTempInt + SMinWrkTempUnit);
+                        MinWrkTemp = 1.0M * (decimal)(SMinWrkTempInt * 10 + SMinWrkTempUnit);
                     else
-                        MinWrkTemp = -1.0M * (decimal)(SMinWrkTempInt + SMinWrkTempUnit);
+                        MinWrkTemp = -1.0M * (decimal)(SMinWrkTempInt * 10 + SMinWrkTempUnit);
                     Error = " ";
                     canValidate = true;
                     return sValue;
