@@ -2519,14 +2519,13 @@ namespace TSCAN_Manager.Model
                         }
                         break;
                     case nameof(Ssid):
-                        // The SSID and password are mirrored into their edit fields only when they
-                        // are all digits and at most 32 characters. Any other text leaves the edit
-                        // field as it was.
-                        if (Ssid.All(char.IsDigit) && (Ssid.Length <= 32))
+                        // The SSID and password are mirrored into their edit fields when they are
+                        // at most 32 characters. Longer text leaves the edit field as it was.
+                        if (Ssid.Length <= 32)
                             SSsid = Ssid;
                         break;
                     case nameof(WPassword):
-                        if (WPassword.All(char.IsDigit) && (WPassword.Length <= 32))
+                        if (WPassword.Length <= 32)
                             SWPassword = WPassword;
                         break;
                     case nameof(IpAddress):

@@ -34,6 +34,15 @@ namespace TSCAN_Manager.Tests
         }
 
         [Fact]
+        public void ReadSsidAndPasswordWithLettersShowInTheirFields()
+        {
+            DeviceInfo deviceInfo = new DeviceInfo { Ssid = "lab", WPassword = "s3cret" };
+
+            Assert.Equal("lab", deviceInfo.SSsid);
+            Assert.Equal("s3cret", deviceInfo.SWPassword);
+        }
+
+        [Fact]
         public void RefusedValueLeavesTheSettingAndSaysWhy()
         {
             DeviceInfo deviceInfo = new DeviceInfo { Distance = 500 };
