@@ -49,53 +49,45 @@ namespace TSCAN_Manager
             // A message is split on ';' and its kind is chosen by field count first, then by the
             // leading tag.
             string[] arstringData = Encoding.UTF8.GetString(data, 0, data.Length).Split(';');
-            // Ten fields is the keep-alive layout. A trailing ';' gives one more empty field, so
-            // "ALIVE;m;s;h;f;p;st;e;b;" splits into ten.
-            if (arstringData.Length == 10)
+            // Ten fields tagged ALIVE is the keep-alive layout. A trailing ';' gives one more empty
+            // field, so "ALIVE;m;s;h;f;p;st;e;b;" splits into ten.
+            if (arstringData.Length == 10 && String.Equals(arstringData[0], "ALIVE"))  // check is this a keepalive message
             {
-                // A ten-field message with any other tag leaves every field at its default, with
-                // cmdCommand at Command.Login and all strings null.
-                if (String.Equals(arstringData[0], "ALIVE"))  // check is this a keepalive message
-                {
-                    // Index 9 is never read in this layout.
-                    this.cmdCommand = Command.KeepAlive;
-                    this.modelName = arstringData[1];
-                    this.serialNumber = arstringData[2];
-                    this.hwRelease = arstringData[3];
-                    this.fwRelease = arstringData[4];
-                    this.device_p_n = arstringData[5];
-                    this.status = arstringData[6];
-                    this.environmentT = arstringData[7];
-                    this.batteryLvl = arstringData[8];
-                }
+                // Index 9 is never read in this layout.
+                this.cmdCommand = Command.KeepAlive;
+                this.modelName = arstringData[1];
+                this.serialNumber = arstringData[2];
+                this.hwRelease = arstringData[3];
+                this.fwRelease = arstringData[4];
+                this.device_p_n = arstringData[5];
+                this.status = arstringData[6];
+                this.environmentT = arstringData[7];
+                this.batteryLvl = arstringData[8];
             }
-            else if (arstringData.Length == 13)
+            else if (arstringData.Length == 13 && String.Equals(arstringData[0], "MEASURE"))  // check is this a measurement message
             {
-                // Thirteen fields is the measurement layout. Indexes 11 and 12 are never read.
-                if (String.Equals(arstringData[0], "MEASURE"))  // check is this a measurement message
-                {
-                    // Measurements are also tagged KeepAlive, so a reader can tell the two layouts
-                    // apart only by temperature and tempstatus being non-null.
-                    this.cmdCommand = Command.KeepAlive;
-                    this.modelName = arstringData[1];
-                    this.serialNumber = arstringData[2];
-                    this.hwRelease = arstringData[3];
-                    this.fwRelease = arstringData[4];
-                    this.device_p_n = arstringData[5];
-                    this.status = arstringData[6];
-                    this.environmentT = arstringData[7];
-                    this.batteryLvl = arstringData[8];
-                    this.temperature = arstringData[9];
-                    this.tempstatus = arstringData[10];
-                }
+                // Thirteen fields tagged MEASURE is the measurement layout. Indexes 11 and 12 are
+                // never read. Measurements are also tagged KeepAlive, so a reader can tell the two
+                // layouts apart only by temperature and tempstatus being non-null.
+                this.cmdCommand = Command.KeepAlive;
+                this.modelName = arstringData[1];
+                this.serialNumber = arstringData[2];
+                this.hwRelease = arstringData[3];
+                this.fwRelease = arstringData[4];
+                this.device_p_n = arstringData[5];
+                this.status = arstringData[6];
+                this.environmentT = arstringData[7];
+                this.batteryLvl = arstringData[8];
+                this.temperature = arstringData[9];
+                this.tempstatus = arstringData[10];
             }
             else
             {
                 //Extract the message
                 if(data.Length != 0)
                 {
-                    // Any other field count is kept as raw text. This includes a plain message
-                    // with no ';', which splits into one field.
+                    // Any other text is kept as raw text, whatever its field count. This includes a
+                    // plain message with no ';', which splits into one field.
                     this.cmdCommand = Command.Message;
                     this.strMessage = Encoding.UTF8.GetString(data, 0, data.Length);
                     // Non-empty input always decodes to at least one character, so index 0 exists

@@ -114,7 +114,9 @@ namespace TSCAN_Manager.Business
                     {
                         window.UploadButton.Background = window.Resources["Normal2"] as Brush;
                         window.DeviceInfo.Error = "Properties setting not properly terminated, last property: " + state.ToString();
-                        state = steps.STOP;
+                        // lastStep follows, so the next tick does not take STOP for a new step and
+                        // wipe the message.
+                        lastStep = state = steps.STOP;
                     }
                     else
                     {
@@ -430,7 +432,7 @@ namespace TSCAN_Manager.Business
                 hexVal[0] |= 0x40;
             if (window.DeviceInfo.Warning)
                 hexVal[0] |= 0x80;
-            if (deviceInfo.Dip_Switch_Warn)
+            if (window.DeviceInfo.Dip_Switch_Warn)
                 hexVal[1] |= 0x01;
             if (window.DeviceInfo.Dip_Switch_Head_Arm)
                 hexVal[1] |= 0x02;
@@ -559,13 +561,13 @@ namespace TSCAN_Manager.Business
                         // one decimal, for example 42 and 1.5 give "000042","+01.5". Replacing ','
                         // keeps a dot separator whatever the culture.
                         sending = "AT+CALIB=\"" + window.DeviceInfo.Mcalib.ToString("000000")  
-                                            + "\",\"" + window.DeviceInfo.Qcalib.ToString("+00.0").Replace(',', '.')+"\"";
+                                            + "\",\"" + window.DeviceInfo.Qcalib.ToString("+00.0;-00.0").Replace(',', '.')+"\"";
                         break;
                     case (steps.CONFMASK):
                         sending = "AT+CONFMASK=\"" + createStringfromBooleans() + "\"";
                         break;
                     case (steps.DELTA):
-                        sending = "AT+DELTA=\"" + window.DeviceInfo.Delta.ToString("+00.0").Replace(',', '.') + "\"";
+                        sending = "AT+DELTA=\"" + window.DeviceInfo.Delta.ToString("+00.0;-00.0").Replace(',', '.') + "\"";
                         break;
                     case (steps.DIST):
                         sending = "AT+DIST=\"" + window.DeviceInfo.Distance.ToString("000") +

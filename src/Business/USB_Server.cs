@@ -56,6 +56,11 @@ namespace TSCAN_Manager.Business
         DeviceInfo mainDeviceInfo = null;
 
         /// <summary>
+        /// What the port has received of a reply line that has not ended yet
+        /// </summary>
+        StringBuilder received = new StringBuilder();
+
+        /// <summary>
         /// The serial port instance
         /// </summary>
         public USBSerialPort USB_Port { get; set; }
@@ -753,9 +758,9 @@ namespace TSCAN_Manager.Business
                         // culture, so a comma separator is turned back into the dot the device
                         // expects. For example Qcalib 1.5 gives "+01.5" and Mcalib 42 gives
                         // "000042".
-                        case steps.CALIB: text = "AT+CALIB=\"" + deviceInfo.Mcalib.ToString("000000") + "\",\"" + deviceInfo.Qcalib.ToString("+00.0").Replace(',','.') + "\""; break;
+                        case steps.CALIB: text = "AT+CALIB=\"" + deviceInfo.Mcalib.ToString("000000") + "\",\"" + deviceInfo.Qcalib.ToString("+00.0;-00.0").Replace(',','.') + "\""; break;
                         case steps.CONFMASK: text = "AT+CONFMASK=\"" + createStringfromBooleans() + "\""; break;
-                        case steps.DELTA: text = "AT+DELTA=\"" + deviceInfo.Delta.ToString("+00.0").Replace(',', '.') + "\""; break;
+                        case steps.DELTA: text = "AT+DELTA=\"" + deviceInfo.Delta.ToString("+00.0;-00.0").Replace(',', '.') + "\""; break;
                         case steps.DIST: text = "AT+DIST=\"" + deviceInfo.Distance.ToString("000") + "\",\"" + deviceInfo.StartDistance.ToString("000") + "\",\"" + deviceInfo.DistanceAlarm.ToString("000") + "\""; break;
                         // When the switch of the BoolControl is on, the address is only queried
                         // and not written, so the device's own address is read back. The same rule
@@ -841,10 +846,17 @@ namespace TSCAN_Manager.Business
             // handed to SetProperty on the UI thread, where the state and the window are used.
             if (USB_Port.IOSerialPort.BytesToRead != 0)
             {
-                // ReadExisting returns only what has arrived so far. A reply that comes in two
-                // parts is parsed as two separate replies.
-                string text = USB_Port.IOSerialPort.ReadExisting();
-                window.Dispatcher.BeginInvoke( new SetPropertyCallBack(SetProperty), new object[] { text });
+                // ReadExisting returns only what has arrived so far, which may be part of a reply
+                // or more than one. It is gathered here and each whole line is parsed on its own.
+                lock (received)
+                {
+                    received.Append(USB_Port.IOSerialPort.ReadExisting());
+                    string text = received.ToString();
+                    int end = text.LastIndexOf('\n') + 1;
+                    received.Remove(0, end);
+                    foreach (string line in text.Substring(0, end).Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries))
+                        window.Dispatcher.BeginInvoke( new SetPropertyCallBack(SetProperty), new object[] { line });
+                }
             }
         }
 
@@ -879,6 +891,8 @@ namespace TSCAN_Manager.Business
                         USB_Port.IOSerialPort.Open();
                         if (USB_Port.IOSerialPort.IsOpen)
                         {
+                            // A line left unended by an earlier connection is not part of this one.
+                            lock (received) received.Clear();
                             state = steps.SERIAL;
                             // Starting at SERIAL with the timer running makes the first tick see a
                             // state different from lastStep and send the first query.
