@@ -46,7 +46,9 @@ namespace TSCAN_Manager.Controls
             {
                 for (int i = 1; i < actions.Count(); i++)
                 {
-                    for (int j = 0; j < DeviceListBox.Items.Count; j++)
+                    // Walked from the end, so a RemoveAt does not move the next panel into the
+                    // slot just checked.
+                    for (int j = DeviceListBox.Items.Count - 1; j >= 0; j--)
                     {
                         // Every item is a DevicePanel, since only the Added branch fills the box.
                         DevicePanel deviceToRemove = (DevicePanel)DeviceListBox.Items.GetItemAt(j);

@@ -449,7 +449,7 @@ namespace TSCAN_Manager.Model
             var strValue = (string)value;
             if (canCoerce)
             { //Character allowed are 0 to 9
-                if ((strValue.Length <= 2) || strValue.All(char.IsDigit))
+                if ((strValue.Length <= 2) && strValue.All(char.IsDigit))
                 {
                     canValidate = false;
                     this.HwRelease = strValue;
@@ -1588,10 +1588,9 @@ namespace TSCAN_Manager.Model
 
 
 
-                // Accepts only up to three digits with a value of at most 255. An empty string
-                // passes the digit check but int.Parse("") throws a FormatException before this
-                // branch is taken.
-                if ((stringValue.Length <= 3) && (stringValue.All(char.IsDigit)) && (int.Parse(stringValue) <= 255))
+                // Accepts only up to three digits with a value of at most 255. An empty string,
+                // as when the field is cleared, is taken as "000".
+                if ((stringValue.Length <= 3) && (stringValue.All(char.IsDigit)) && (stringValue == string.Empty || int.Parse(stringValue) <= 255))
                 {
                     switch (stringValue.Length)
                     {
@@ -2352,7 +2351,7 @@ namespace TSCAN_Manager.Model
                                     for (int i = 0; i < 4; i++)
                                     {
                                         statusWord <<= 4;
-                                        statusWord |= (ushort)hexDigits.IndexOf(Status[i + 4]);
+                                        statusWord |= (ushort)hexDigits.IndexOf(char.ToUpperInvariant(Status[i + 4]));
                                     }
                                     // Bit 14 (0x4000, which equals 2^14) of that word sets
                                     // OnCharge. In the 0xC000 example bit 14 is set, so OnCharge
@@ -2366,9 +2365,9 @@ namespace TSCAN_Manager.Model
                         }
                     case nameof(EnvironmentT):
                         {
-                            // The guard tests FwRelease, not EnvironmentT. The EnvironmentT text
-                            // itself must be digits, a dot, then digits, or it becomes "00.0".
-                            if (FwRelease.Length == 5)
+                            // The EnvironmentT text must be four characters, digits, a dot, then
+                            // digits, as "00.0", or it becomes "00.0".
+                            if (EnvironmentT.Length == 4)
                             {
                                 var parts = EnvironmentT.Split('.');
                                 if (parts.Count() == 2)
@@ -2611,12 +2610,15 @@ namespace TSCAN_Manager.Model
                             STemperature = "42.9";
                         else if (Temperature <= 34m)
                             STemperature = "34.0";
-                        // The display text is always one decimal place ("##.0") with a dot.
-                        // Example: 36.55 shows as "36.6". The STemperature setter still runs
-                        // checkCommand, so the stored text ends up with the current culture's
-                        // separator.
-                        STemperature = Temperature.ToString("##.0");
-                        STemperature = STemperature.Replace(",", ".");
+                        else
+                        {
+                            // In range the display text has one decimal place ("##.0") with a
+                            // dot. Example: 36.55 shows as "36.6". The STemperature setter still
+                            // runs checkCommand, so the stored text ends up with the current
+                            // culture's separator.
+                            STemperature = Temperature.ToString("##.0");
+                            STemperature = STemperature.Replace(",", ".");
+                        }
                         break;
                 }
             }

@@ -15,6 +15,8 @@ namespace TSCAN_Manager.Tests
             deviceInfo.IpAddressF = "10";
             Assert.Equal("010.168.002.010", deviceInfo.IpAddress);
             Assert.Equal("010", deviceInfo.IpAddressF);
+            deviceInfo.IpAddressS = "";
+            Assert.Equal("010.000.002.010", deviceInfo.IpAddress);
         }
 
         [Fact]

@@ -54,10 +54,12 @@ namespace TSCAN_Manager.Tests
                 int index = deviceList.isPresent("SN0002");
                 deviceList.assignList(index, "TimeoutCount", 2);
                 deviceList.assignList(index, "Operative", true);
+                deviceList.assignList(index, "EnvironmentT", "24.5");
             }
 
             Assert.Equal(-1, deviceList.isPresent("SN0001"));
             Assert.Single(deviceList);
+            Assert.Equal("24.5", deviceList[0].EnvironmentT);
             Assert.Equal(new[] { "Removed:SN0001" }, notifications);
         }
     }
