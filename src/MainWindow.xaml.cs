@@ -17,7 +17,7 @@ using TSCAN_Manager.Model;
 namespace TSCAN_Manager
 {
     /// <summary>
-    /// Logica di interazione per Window1.xaml
+    /// Logica di interazione per MainWindow.xaml
     /// </summary>
     public partial class MainWindow : Window
     {

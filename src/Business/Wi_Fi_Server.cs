@@ -24,7 +24,7 @@ namespace TSCAN_Manager.Business
         private IPEndPoint ipeSender = new IPEndPoint(IPAddress.Any, 0);
         private IPEndPoint ipeReceiver = new IPEndPoint(IPAddress.Any, 0);
 
-        Config_Server myConfi_Server;
+        Config_Server configServer;
 
         private const int TIMEOUT = 2;
 
@@ -34,10 +34,10 @@ namespace TSCAN_Manager.Business
         {
             this.deviceList = deviceList;
 
-            // Tıo dispatch the events on the UI thread
+            // To dispatch the events on the UI thread
             dispatcher = Application.Current.MainWindow.Dispatcher;
 
-            // init sockets. In any yet, we don't know to whom we'll be sending.
+            // init sockets. As yet, we don't know to whom we'll be sending.
             receiveSocket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
             sendSocket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
 
@@ -166,7 +166,7 @@ namespace TSCAN_Manager.Business
             msgToSend.cmdCommand = Data.Command.List;
             msgToSend.serialNumber = deviceInfo.SerialNumber;
             msgToSend.strMessage = msg;
-            myConfi_Server = config_Server;
+            configServer = config_Server;
 
             SendMessage = msgToSend.ToByte();
 
@@ -235,7 +235,7 @@ namespace TSCAN_Manager.Business
                     case Data.Command.Message:
                         if (msgReceived.strMessage != null && msgReceived.strMessage != string.Empty)
                         {
-                            myConfi_Server.OnDataReceived(msgReceived.strMessage);
+                            configServer.OnDataReceived(msgReceived.strMessage);
                         }
                         break;
                 }
