@@ -114,7 +114,7 @@ namespace TSCAN_Manager.Business
             decimal tempiteratore;
             if (decimal.TryParse("3.3",out tempiteratore))
             {
-                if (tempiteratore==Convert.ToDecimal(3.3))
+                if (tempiteratore==3.3M)
                 {
                     strcmd = strcmd.Replace(",", ".");
                 }

@@ -51,7 +51,7 @@ namespace TSCAN_Manager.Business
             sendSocket.Bind(ipeSender);
 
             // Start listening of messages.
-            EndPoint epSender = (EndPoint)ipeReceiver;
+            EndPoint epSender = ipeReceiver;
             receiveSocket.BeginReceiveFrom(byteData, 0, byteData.Length, SocketFlags.None, ref epSender, new AsyncCallback(OnReceive), epSender);
 
             //Disable devices that have stopped comunicating.
@@ -172,7 +172,7 @@ namespace TSCAN_Manager.Business
 
             ((IPEndPoint)deviceInfo.EndPoint).Port = localIPEndPoint.Port - 1;
 
-            if (deviceInfo != null) sendSocket.BeginSendTo(SendMessage, 0, SendMessage.Length, SocketFlags.None, (IPEndPoint)deviceInfo.EndPoint, new AsyncCallback(OnSend), (IPEndPoint)deviceInfo.EndPoint);
+            if (deviceInfo != null) sendSocket.BeginSendTo(SendMessage, 0, SendMessage.Length, SocketFlags.None, deviceInfo.EndPoint, new AsyncCallback(OnSend), deviceInfo.EndPoint);
         }
 
         private void OnReceive(IAsyncResult ar)
@@ -180,7 +180,7 @@ namespace TSCAN_Manager.Business
             try
             {
                 //epSender is the socketIp object used to collect the data sent by the remote device.
-                EndPoint epSender = (EndPoint)ipeSender;
+                EndPoint epSender = ipeSender;
 
                 // This method completes an asynchronous receive operation and returns the number of bytes successfully received
                 receiveSocket.EndReceiveFrom(ar, ref epSender);
@@ -267,7 +267,7 @@ namespace TSCAN_Manager.Business
 
         private void restartReceive()
         {
-            EndPoint epAny = (EndPoint)ipeSender;
+            EndPoint epAny = ipeSender;
             receiveSocket.BeginReceiveFrom(byteData, 0, byteData.Length, SocketFlags.None, ref epAny, new AsyncCallback(OnReceive), epAny);
         }
     }

@@ -70,7 +70,7 @@ namespace TSCAN_Manager.Model
         {
             if (decimal.TryParse("3.3", out decimal c))
             {
-                if (c == (decimal)3.3)
+                if (c == 3.3M)
                 {
                     strcmd = strcmd.Replace(",", ".");
                 }
@@ -1263,7 +1263,7 @@ namespace TSCAN_Manager.Model
                 {
                     canValidate = false;
                     Error = " ";
-                    Qcalib = (SQcalibSign == 0 ? 1.0M : -1.0M) * (sValue + 0.1M * (decimal)(this.SQcalibFrac));
+                    Qcalib = (SQcalibSign == 0 ? 1.0M : -1.0M) * (sValue + 0.1M * this.SQcalibFrac);
                     canValidate = true;
                     return sValue;
                 }
@@ -1344,7 +1344,7 @@ namespace TSCAN_Manager.Model
                 if (sValue < 10)
                 {
                     canValidate = false;
-                    Delta = (SDeltaSign == 0 ? 1.0M : -1.0M) * (sValue + 0.1M * (decimal)(this.SDeltaFrac));
+                    Delta = (SDeltaSign == 0 ? 1.0M : -1.0M) * (sValue + 0.1M * this.SDeltaFrac);
                     Error = " ";
                     canValidate = true;
                     return sValue;
@@ -1814,7 +1814,7 @@ namespace TSCAN_Manager.Model
                 if (sValue < 10)
                 {
                     canValidate = false;
-                    this.MaxWrkTemp = (SMaxWrkTempSign == 0 ? 1.0M : -1.0M) * (sValue * 10 + (decimal)SMaxWrkTempUnit);
+                    this.MaxWrkTemp = (SMaxWrkTempSign == 0 ? 1.0M : -1.0M) * (sValue * 10 + SMaxWrkTempUnit);
                     Error = " ";
                     canValidate = true;
                     return sValue;
@@ -1838,7 +1838,7 @@ namespace TSCAN_Manager.Model
                 if (sValue < 10)
                 {
                     canValidate = false;
-                    this.MaxWrkTemp = (SMaxWrkTempSign == 0 ? 1.0M : -1.0M) * (SMaxWrkTempInt * 10 + (decimal)sValue);
+                    this.MaxWrkTemp = (SMaxWrkTempSign == 0 ? 1.0M : -1.0M) * (SMaxWrkTempInt * 10 + sValue);
                     Error = " ";
                     canValidate = true;
                     return sValue;
@@ -1863,9 +1863,9 @@ namespace TSCAN_Manager.Model
                 {
                     canValidate = false;
                     if (sValue == 0)
-                        MaxWrkTemp = 1.0M * (decimal)(SMaxWrkTempInt * 10 + SMaxWrkTempUnit);
+                        MaxWrkTemp = 1.0M * (SMaxWrkTempInt * 10 + SMaxWrkTempUnit);
                     else
-                        MaxWrkTemp = -1.0M * (decimal)(SMaxWrkTempInt * 10 + SMaxWrkTempUnit);
+                        MaxWrkTemp = -1.0M * (SMaxWrkTempInt * 10 + SMaxWrkTempUnit);
                     Error = " ";
                     canValidate = true;
                     return sValue;
@@ -1896,7 +1896,7 @@ namespace TSCAN_Manager.Model
                 if (sValue < 10)
                 {
                     canValidate = false;
-                    this.MinWrkTemp = (SMinWrkTempSign == 0 ? 1.0M : -1.0M) * (sValue * 10 + (decimal)this.SMinWrkTempUnit);
+                    this.MinWrkTemp = (SMinWrkTempSign == 0 ? 1.0M : -1.0M) * (sValue * 10 + this.SMinWrkTempUnit);
                     Error = " ";
                     canValidate = true;
                     return sValue;
@@ -1920,7 +1920,7 @@ namespace TSCAN_Manager.Model
                 if (sValue < 10)
                 {
                     canValidate = false;
-                    this.MinWrkTemp = (SMinWrkTempSign == 0 ? 1.0M : -1.0M) * (SMinWrkTempInt * 10 + (decimal)sValue);
+                    this.MinWrkTemp = (SMinWrkTempSign == 0 ? 1.0M : -1.0M) * (SMinWrkTempInt * 10 + sValue);
                     Error = " ";
                     canValidate = true;
                     return sValue;
@@ -1945,9 +1945,9 @@ namespace TSCAN_Manager.Model
                 {
                     canValidate = false;
                     if (sValue == 0)
-                        MinWrkTemp = 1.0M * (decimal)(SMinWrkTempInt * 10 + SMinWrkTempUnit);
+                        MinWrkTemp = 1.0M * (SMinWrkTempInt * 10 + SMinWrkTempUnit);
                     else
-                        MinWrkTemp = -1.0M * (decimal)(SMinWrkTempInt * 10 + SMinWrkTempUnit);
+                        MinWrkTemp = -1.0M * (SMinWrkTempInt * 10 + SMinWrkTempUnit);
                     Error = " ";
                     canValidate = true;
                     return sValue;
