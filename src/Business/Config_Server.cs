@@ -153,7 +153,6 @@ namespace TSCAN_Manager.Business
             // split into more fields.
             string[] readed = text.Split(new char[] { (';'), ('"'), ('+'), ('='), (','), ('\n'), ('\r') });
             List<string> readList = new List<string>();
-            int i = 0;
             foreach (string item in readed)
             {
                 // Drops empty pieces, the RESP prefix and any piece that holds a NUL character
@@ -162,7 +161,6 @@ namespace TSCAN_Manager.Business
                     if (!item.Equals("RESP") && !item.Contains("\0"))
                     {
                         readList.Add(item);
-                        i++;
                     }
             }
             // A keyword that is not in the list gives -1 and matches no case. State then stays as

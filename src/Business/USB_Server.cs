@@ -152,9 +152,8 @@ namespace TSCAN_Manager.Business
         /// <returns>the main device </returns>
         private DeviceInfo getMainDeviceInfo(DeviceList deviceList, DeviceInfo deviceInfo)
         {
-            int j = 0;
             // isPresent returns -1 when the serial number is not in the list.
-            j = deviceList.isPresent(deviceInfo.SerialNumber);
+            int j = deviceList.isPresent(deviceInfo.SerialNumber);
             if (j != -1)
             {
                 return deviceList[j];
@@ -236,7 +235,6 @@ namespace TSCAN_Manager.Business
             // below then ignores the reply.
             string[] texts = text.Split(new char[] {'"', '+','=', ',', '\n','\r'});
             List<string> responces = new List<string>();
-            int j = 0;
             //1) Eliminates empty strings  
 
             foreach (var x in texts)
@@ -244,7 +242,6 @@ namespace TSCAN_Manager.Business
                 if (x!=string.Empty)
                 { 
                     responces.Add(x);
-                    j++;
                 }
             }
             //2) the responce will be based on the current state
@@ -289,12 +286,11 @@ namespace TSCAN_Manager.Business
                         string hexString = "0123456789ABCDEF";
                         UInt16 bitmap = 0;                     
 
-                        int k = 0;
                         // Reads the characters at positions 4 to 7 of the value, so it must have
                         // at least 8 characters. For example "00001F03" gives the bitmap 0x1F03,
                         // which sets Bluetooth, Wi_Fi, Dip_Switch_Warn to Dip_Switch_Hide and the
                         // other bits listed below.
-                        for (k = 0; k < 4; k++)
+                        for (int k = 0; k < 4; k++)
                         {
                             bitmap <<= 4;
                             bitmap |= (UInt16)hexString.IndexOf(responces[1][k + 4]);

@@ -86,8 +86,7 @@ namespace TSCAN_Manager.Business
         {
             if (deviceList != null)
             {
-                int index;
-                index = deviceList.isPresent(tinydeviceInfo.SerialNumber);
+                int index = deviceList.isPresent(tinydeviceInfo.SerialNumber);
                 if (index == -1)
                 {
                     // Was a login command missed?. If this is the case, we'll add the device here.
@@ -149,7 +148,7 @@ namespace TSCAN_Manager.Business
         {
             try
             {
-                dispatcher.Invoke(() => { int bytesSent = sendSocket.EndSend(ar); });
+                dispatcher.Invoke(() => { sendSocket.EndSend(ar); });
             }
             catch (Exception ex)
             {
@@ -160,7 +159,6 @@ namespace TSCAN_Manager.Business
         public void sendAMessage(string msg, DeviceInfo deviceInfo, Config_Server config_Server)
         {
             msgToSend = new Data();
-            byte[] SendMessage = new byte[1024];
 
             //all messages are going to be handled as a list.
             msgToSend.cmdCommand = Data.Command.List;
@@ -168,7 +166,7 @@ namespace TSCAN_Manager.Business
             msgToSend.strMessage = msg;
             configServer = config_Server;
 
-            SendMessage = msgToSend.ToByte();
+            byte[] SendMessage = msgToSend.ToByte();
 
             ((IPEndPoint)deviceInfo.EndPoint).Port = localIPEndPoint.Port - 1;
 
@@ -213,7 +211,6 @@ namespace TSCAN_Manager.Business
                 switch (msgReceived.cmdCommand)
                 {
                     case Data.Command.Login:
-                        Data msgLoging= new Data();
                         deviceInfo.Operative = true;
                         deviceInfo.TimeoutCount = TIMEOUT;
                         dispatcher.Invoke(() => { addDeviceToList(deviceInfo); });

@@ -56,8 +56,7 @@ namespace TSCAN_Manager.Model
         }
         public DeviceInfo getDeviceAtIndex(int index)
         {
-            DeviceInfo di=this[index];
-            return di;
+            return this[index];
         }
 
         /// <summary>
