@@ -61,10 +61,10 @@ namespace TSCAN_Manager.Business
         private string checkCommand(string strcmd)
         {
             
-            decimal doubleString;
-            if (decimal.TryParse("3.3", out doubleString))
+            decimal parsed;
+            if (decimal.TryParse("3.3", out parsed))
             {
-                if (doubleString == 3.3M)
+                if (parsed == 3.3M)
                 {
                     strcmd = strcmd.Replace(",", ".");
                 }

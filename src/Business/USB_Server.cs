@@ -111,10 +111,10 @@ namespace TSCAN_Manager.Business
             // separator is a dot and commas are turned into dots. Otherwise, for example in a
             // culture that reads "3.3" as 33, dots are turned into commas, so "37.5" becomes
             // "37,5".
-            decimal tempiteratore;
-            if (decimal.TryParse("3.3",out tempiteratore))
+            decimal parsed;
+            if (decimal.TryParse("3.3",out parsed))
             {
-                if (tempiteratore==3.3M)
+                if (parsed==3.3M)
                 {
                     strcmd = strcmd.Replace(",", ".");
                 }

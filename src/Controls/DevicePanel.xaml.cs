@@ -77,11 +77,11 @@ namespace TSCAN_Manager.Controls
             BindingOperations.SetBinding(this.IdSerialNumber, ContentProperty, bindSerialLbl);
 
             // C/F lbl <-> C/F
-            Binding bindIdLbl = new Binding("SF_C")
+            Binding bindC_FLbl = new Binding("SF_C")
             {
                 Source = deviceInfo
             };
-            BindingOperations.SetBinding(this.C_F, ContentProperty, bindIdLbl);
+            BindingOperations.SetBinding(this.C_F, ContentProperty, bindC_FLbl);
 
             // TemperatureDisplay <-> BrushColor
             Binding bindTemperatureDisplay = new Binding("BrushColor")

@@ -40,9 +40,9 @@ namespace TSCAN_Manager.Controls
         /// </summary>
         public static readonly DependencyProperty ControlEnabledProperty =
             DependencyProperty.RegisterAttached("IsControlEnabled", typeof(bool), typeof(ToggleControl),
-                new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, IControlEnabledChanged));
+                new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, IsControlEnabledChanged));
 
-        private static void IControlEnabledChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
+        private static void IsControlEnabledChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
         {
             ToggleControl s = (ToggleControl)obj;
             if (s.IsControlEnabled)
@@ -62,7 +62,7 @@ namespace TSCAN_Manager.Controls
             if (!IsControlEnabled)
             {
                 Back.Fill = EnabledColor;
-                // Setting the property also runs IControlEnabledChanged, which applies the same
+                // Setting the property also runs IsControlEnabledChanged, which applies the same
                 // fill and margin.
                 IsControlEnabled = true;
                 Dot.Margin = Enabled;

@@ -1527,29 +1527,29 @@ namespace TSCAN_Manager.Model
         private string IpAddressArrange(int section, string stringValue, string propertyName)
         {
 
-            string[] tmp = null;
-            PropertyInfo tmpPro = null;
+            string[] octets = null;
+            PropertyInfo property = null;
 
             PropertyInfo[] props = typeof(DeviceInfo).GetProperties();
             canValidate = false;
-            // The lookup is by exact public property name. tmp is reset on every miss, so it is
+            // The lookup is by exact public property name. octets is reset on every miss, so it is
             // non-null only once the named property is found, and the loop stops there.
             foreach (PropertyInfo p in props)
             {
                 if (p.Name == propertyName)
                 {
-                    tmpPro = p;
-                    var strTmp = (string)p.GetValue(this, null);
-                    tmp = strTmp.Split('.');
+                    property = p;
+                    var address = (string)p.GetValue(this, null);
+                    octets = address.Split('.');
                     break;
                 }
                 else
-                    tmp = null;
+                    octets = null;
             }
 
             // Without a matching property, or with a section outside 0 to 3 or a null input,
             // nothing is written and "000" is returned.
-            if ((section >= 0) && (section < 4) && (stringValue != null) && (tmp != null))
+            if ((section >= 0) && (section < 4) && (stringValue != null) && (octets != null))
             {
 
                 var strSection = string.Empty;
@@ -1559,21 +1559,21 @@ namespace TSCAN_Manager.Model
                 // into at least four parts.
                 for (int i = 0; i < 4; i++)
                 {
-                    switch (tmp[i].Length)
+                    switch (octets[i].Length)
                     {
                         case 0:
-                            tmp[i] = "000";
+                            octets[i] = "000";
                             break;
                         case 1:
-                            tmp[i] = tmp[i].Insert(0, "00");
+                            octets[i] = octets[i].Insert(0, "00");
                             break;
                         case 2:
-                            tmp[i] = tmp[i].Insert(0, "0");
+                            octets[i] = octets[i].Insert(0, "0");
                             break;
                         case 3:
                             break;
                         default:
-                            tmp[i] = "000";
+                            octets[i] = "000";
                             break;
                     }
                 }
@@ -1581,7 +1581,7 @@ namespace TSCAN_Manager.Model
                 for (int i = 0; i < 4; i++)
                 {
                     if (i != section)
-                        strSection += tmp[i];
+                        strSection += octets[i];
                     if (i != 3)
                         strSection += ".";
                 }
@@ -1612,7 +1612,7 @@ namespace TSCAN_Manager.Model
                     strSection = strSection.Insert(4 * section, stringValue);
                     // Goes through the property setter, so NotifyPropertyChanged still fires for
                     // the full address.
-                    tmpPro.SetValue(this, strSection);
+                    property.SetValue(this, strSection);
                     Error = " ";
                     canValidate = true;
                     return stringValue;

@@ -33,7 +33,7 @@ namespace TSCAN_Manager.Model
         /// </summary>
         public void addDeviceToList(DeviceInfo deviceInfo)
         {
-            int size = 0;
+            int index = 0;
             string strToLog = String.Empty;
 
             foreach (DeviceInfo devInfo in this)
@@ -42,12 +42,12 @@ namespace TSCAN_Manager.Model
                 {
                     // Safe to remove inside the foreach only because the loop breaks straight
                     // after.
-                    this.RemoveAt(size);
+                    this.RemoveAt(index);
                     strToLog = "Removed:" + deviceInfo.SerialNumber;
                     NotifyPropertyChanged(strToLog);
                     break;
                 }
-                size++;
+                index++;
                 
             }
             strToLog = "Added:" + deviceInfo.SerialNumber;
@@ -114,31 +114,31 @@ namespace TSCAN_Manager.Model
         /// </summary>
         public bool removeNotOperatives()
         {
-            bool flag = false;
+            bool removed = false;
             string strToLog=String.Empty;
 
             int timeoutcount = 0;
             List<int> indicestoremove=new List<int>();
             List<int> indicestoModify = new List<int>();
             List<int> timeoutsToModify = new List<int>();
-            int temp = 0;
+            int index = 0;
 
-            foreach (DeviceInfo devpanel in this)
+            foreach (DeviceInfo devInfo in this)
             {
-                timeoutcount = devpanel.TimeoutCount;
-                if (!devpanel.Operative)
+                timeoutcount = devInfo.TimeoutCount;
+                if (!devInfo.Operative)
                 {
                     if (timeoutcount > 0)
                         timeoutcount--;
-                    indicestoModify.Add(temp);
+                    indicestoModify.Add(index);
                     timeoutsToModify.Add(timeoutcount);
                 }
                 // Checked for every device, so an operative device whose count is already zero is
                 // removed too.
                 if (timeoutcount == 0)
-                    indicestoremove.Add(temp);
+                    indicestoremove.Add(index);
                 
-                temp++;
+                index++;
             }
 
             for (int k = 0; k < indicestoModify.Count; k++)
@@ -150,7 +150,7 @@ namespace TSCAN_Manager.Model
             indicestoremove.Reverse();
             foreach (int i in indicestoremove)
             {
-                flag = true;
+                removed = true;
                 strToLog = strToLog + ":" + this[i].SerialNumber;
                 this.RemoveAt(i);
             }
@@ -160,11 +160,11 @@ namespace TSCAN_Manager.Model
             // tick.
             if (this.Count != 0)
             {
-                temp = 0;
-                while(temp<this.Count)
+                index = 0;
+                while(index<this.Count)
                 {
-                    assignList(temp, "Operative", false);
-                    temp++;
+                    assignList(index, "Operative", false);
+                    index++;
                 }
             }
             // One notification lists all removals, e.g. "Removed:A:B".
@@ -173,23 +173,23 @@ namespace TSCAN_Manager.Model
                 strToLog = "Removed" + strToLog;
                 NotifyPropertyChanged(strToLog);
             }
-            return flag;
+            return removed;
         }
 
         public void removeSenderFromList(TinyDeviceInfo tinydeviceInfo)
         {
             string strToLog;
-            int temp = 0;
-            foreach (DeviceInfo devpanel in this)
+            int index = 0;
+            foreach (DeviceInfo devInfo in this)
             {
-                if (tinydeviceInfo.SerialNumber.Equals(devpanel.SerialNumber))
+                if (tinydeviceInfo.SerialNumber.Equals(devInfo.SerialNumber))
                 {
-                    strToLog = "Removed:" + this[temp].SerialNumber;
-                    this.RemoveAt(temp);
+                    strToLog = "Removed:" + this[index].SerialNumber;
+                    this.RemoveAt(index);
                     NotifyPropertyChanged(strToLog);
                     break;
                 }
-                temp++;
+                index++;
             }
         }
 
@@ -202,15 +202,15 @@ namespace TSCAN_Manager.Model
             int result=-1;
             if (serialNumber != String.Empty)
             {
-                int temp = 0;
-                foreach (DeviceInfo devpanel in this)
+                int index = 0;
+                foreach (DeviceInfo devInfo in this)
                 {
-                    if (serialNumber.Equals(devpanel.SerialNumber))
+                    if (serialNumber.Equals(devInfo.SerialNumber))
                     {
-                        result = temp;
+                        result = index;
                         break;
                     }
-                    temp++;
+                    index++;
                 }
             }
             return result;
