@@ -82,8 +82,6 @@ namespace TSCAN_Manager.Business
             this.window=window;
             this.deviceList= deviceList;  
            
-            deviceInfo = new DeviceInfo();
-
             USB_Port = new USBSerialPort();
             USB_Port.IOSerialPort.DataBits = 8; 
             USB_Port.IOSerialPort.BaudRate=115200;
